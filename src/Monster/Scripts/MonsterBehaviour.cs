@@ -242,7 +242,7 @@ public class MonsterBehaviour : MonoBehaviour
 			else skin.renderer.material = transform.GetChild(0).renderer.material;
 			
 			CopyTransformsRecurse(transform,t);
-			SetVelocityRecurse(transform,rigidbody.velocity);
+			SetVelocityRecurse(t,rigidbody.velocity);
 			Destroy(t.gameObject,20);
 			
 			var handler = Dead;

@@ -157,7 +157,7 @@ public class MainData : MonoBehaviour
             Instance = this;
             DontDestroyOnLoad(this);
 
-            SaveFile = Load() ?? new SaveFile(null, null, 0u, 1, Locale.NotSetted);
+            SaveFile = Load() ?? new SaveFile(null, null, 0u, 1, Locale.NotSet);
             
             LoadExternalSettings();
             
