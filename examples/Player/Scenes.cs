@@ -19,7 +19,7 @@ public static class Scenes
 	public static void MainMenu()
 	{
 		var menu = new GameObject("LevelMenu").AddComponent<SelectLevelMenuScript>();
-		menu.LevelsBoxPosition = new Rect(0, -200, 400, 200);
+		menu.LevelsBoxPosition = new Rect(0, -200, 250, 200);
 		menu.LevelBtnSize = new Rect(0, 0, 60, 60);
 		menu.LevelBtnAfterPadding = new Rect(0, 0, 20, 20);
 		menu.LockedTexture = new Texture2D(40, 40);
