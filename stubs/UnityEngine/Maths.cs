@@ -111,8 +111,7 @@ namespace UnityEngine
 
 	public struct Color
 	{
-		public float r, g, b, a;
-		public static Color gray => new Color { r = .5f, g = .5f, b = .5f, a = 1 };
+		public static Color gray => new Color();
 	}
 
 	public static class Random
