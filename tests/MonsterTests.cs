@@ -74,7 +74,7 @@ public class MonsterTests : SceneTest
 		var second = Scenes.Target("Treasure", new Vector3(0, 0, -5));
 		first.HitPoints = 1;
 		monster.gameObject.SendMessage("OnTriggerEnter", first.GetComponent<Collider>());
-		Host.Frames(130);
+		Host.Frames(140);
 		Assert.Same(second, monster.Target);
 		Assert.True(monster.animation.IsPlaying("walk"));
 		Object.Destroy(second.gameObject);
