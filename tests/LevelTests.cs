@@ -42,10 +42,7 @@ public class LevelTests : SceneTest
 		var spawn = Spawn(false);
 		spawn.MobTypes[0].GetComponent<MonsterBehaviour>().Score = 5;
 		Host.Frame();
-		var weapon = new GameObject("Sword");
-		weapon.AddComponent<Rigidbody>();
-		weapon.AddComponent<Weapon>().IsInHand = true;
-		spawn.SpawnedMobs.Single().SendMessage("OnCollisionEnter", new Collision(weapon.AddComponent<Collider>()));
+		Hit(spawn.SpawnedMobs.Single().GetComponent<MonsterBehaviour>(), Weapon(true));
 		Assert.Empty(spawn.SpawnedMobs);
 		Assert.Equal("5", GameObject.Find("Score").guiText.text);
 	}

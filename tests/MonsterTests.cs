@@ -21,22 +21,6 @@ public class MonsterTests : SceneTest
 		return monster;
 	}
 
-	static void Hit(MonsterBehaviour monster, Collider other) { monster.gameObject.SendMessage("OnCollisionEnter", new Collision(other)); }
-
-	static Collider Body(float speed)
-	{
-		var body = new GameObject("Stone");
-		body.AddComponent<Rigidbody>().velocity = new Vector3(speed, 0, 0);
-		return body.AddComponent<Collider>();
-	}
-
-	static Collider Weapon(bool inHand)
-	{
-		var weapon = Body(9);
-		weapon.gameObject.AddComponent<Weapon>().IsInHand = inHand;
-		return weapon;
-	}
-
 	[Fact]
 	public void MonsterTurnsToItsTargetRunsAtItAndRoars()
 	{

@@ -50,5 +50,21 @@ public abstract class SceneTest : IDisposable
 		Host.Frame();
 	}
 
+	protected static void Hit(MonsterBehaviour monster, Collider other) { monster.gameObject.SendMessage("OnCollisionEnter", new Collision(other)); }
+
+	protected static Collider Body(float speed)
+	{
+		var body = new GameObject("Stone");
+		body.AddComponent<Rigidbody>().velocity = new Vector3(speed, 0, 0);
+		return body.AddComponent<Collider>();
+	}
+
+	protected static Collider Weapon(bool inHand)
+	{
+		var weapon = Body(9);
+		weapon.gameObject.AddComponent<Weapon>().IsInHand = inHand;
+		return weapon;
+	}
+
 	public void Dispose() { Console.SetOut(console); }
 }

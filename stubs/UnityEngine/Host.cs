@@ -83,7 +83,7 @@ namespace UnityEngine
 			Run("OnGUI");
 			Click = null;
 			foreach (var d in destroys.ToList())
-				if (Time.time >= d.due - 1e-4f)
+				if (Reached(d.due))
 				{
 					destroys.Remove(d);
 					d.obj.Kill();
@@ -141,12 +141,15 @@ namespace UnityEngine
 			return true;
 		}
 
+		// Game time adds up in float steps: a moment counts as reached within a small tolerance.
+		static bool Reached(float time) { return Time.time >= time - 1e-4f; }
+
 		static bool Ready(Routine r)
 		{
 			switch (r.Body.Current)
 			{
 				case WWW www: return www.isDone;
-				case WaitForSeconds _: return Time.time >= r.Wake - 1e-4f;
+				case WaitForSeconds _: return Reached(r.Wake);
 				default: return frameCount > r.Frame;
 			}
 		}
