@@ -28,6 +28,27 @@ public class BootTests : SceneTest
 	}
 
 	[Fact]
+	public void PreloaderWaitsForTheWebPagesSettings()
+	{
+		Application.isWebPlayer = true;
+		Application.absoluteURL = "http://localhost/Game/Monsters";
+		var main = Boot();
+		Assert.Equal("Boot", Application.loadedLevelName);
+		main.SetSettings("0&&&key&&&ru&&&true&&&none");
+		Host.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
+	[Fact]
+	public void PreloaderLoadsNothingInTheEditor()
+	{
+		Application.isEditor = true;
+		Boot();
+		Assert.Equal("Boot", Application.loadedLevelName);
+		Assert.False(GameObject.Find("Preloader"));
+	}
+
+	[Fact]
 	public void LoaderLoadsAStreamedLevelAtOnceByNameOrIndex()
 	{
 		Boot();

@@ -49,6 +49,9 @@ public class MenuTests : SceneTest
 		Application.isEditor = true;
 		Application.isPlaying = false;
 		MainMenu(1, Locale.En);
+		// In the editor the preloader leaves the player on Boot; the developer opens the menu.
+		Application.LoadLevel("MainMenu");
+		Host.Frames(2);
 		Assert.DoesNotContain(Host.Drawn, d => d.Text == null);
 		ClickOn("UNLOCK LEVELS TEST");
 		Assert.Equal(15, MainData.Instance.SaveFile.LastUnlockedLevel);

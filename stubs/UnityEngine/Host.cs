@@ -106,7 +106,8 @@ namespace UnityEngine
 			foreach (var b in Behaviours()) Send(b, "OnLevelWasLoaded", Levels.IndexOf(level));
 		}
 
-		// A message is found by name on the class and its bases; one that returns IEnumerator runs as a coroutine.
+		// A message is found by name on the class and its bases; one that returns IEnumerator runs as a coroutine,
+		// except the per-frame ones, which Unity refuses to call.
 		internal static void Send(MonoBehaviour b, string message, object value = null)
 		{
 			for (var type = b.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
@@ -114,6 +115,11 @@ namespace UnityEngine
 				var m = type.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
 					.FirstOrDefault(x => x.Name == message);
 				if (m == null) continue;
+				if (m.ReturnType == typeof(IEnumerator) && message.EndsWith("Update"))
+				{
+					Debug.LogError("Script error (" + b.GetType().Name + "): " + message + "() can not be a coroutine.");
+					return;
+				}
 				try
 				{
 					if (m.Invoke(b, m.GetParameters().Length == 0 ? null : new[] { value }) is IEnumerator routine)

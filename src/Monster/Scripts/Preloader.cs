@@ -8,16 +8,15 @@ public class Preloader : MonoBehaviour
 	void Start()
 	{
 		if(Application.isEditor)
+		{
+			ready = true;
 			Destroy(gameObject);
-		if(MainData.Instance.SaveFile.Locale == Locale.NotSet)
-			LoaderScript.Load("LanguageSelection");
-		else 
-			LoaderScript.Load("MainMenu");
+		}
 	}
-	IEnumerator Update ()
+	void Update ()
 	{
 		if(ready || !MainData.Instance.IsInitiated)
-			yield return new WaitForSeconds(1);
+			return;
 		
 		if(MainData.Instance.IsInitiated)
 		{
