@@ -128,7 +128,6 @@ public class MonsterBehaviour : MonoBehaviour
 	}
 	
 	private void SetRandomTarget(){
-		var prevPos = transform.position;
 		var randomTarget = GameObject.FindGameObjectsWithTag("MobTarget").TakeByRandom();
 		Target = randomTarget != null ?
 			randomTarget.GetComponent<MobTarget>() :

@@ -63,6 +63,6 @@ public class SaveFile : ISerializable {
 		PlayerPrefs.SetString("UserKey", UserKey);
 		PlayerPrefs.SetInt("UserId", (int)UserId);
 		PlayerPrefs.SetInt("Locale", (int)Locale);
-		PlayerPrefs.SetInt("LastUnlockedLevel", (int)LastUnlockedLevel);
+		PlayerPrefs.SetInt("LastUnlockedLevel", LastUnlockedLevel);
 	}
 }

@@ -84,7 +84,7 @@ public class LoaderScript : MonoBehaviour
             return;
         }
         
-        Value = (int)(loadedPercent * 100);
+        Value = (int)(loadedPercent * maxValue);
     }
 
     // Use this for initialization
@@ -105,7 +105,7 @@ public class LoaderScript : MonoBehaviour
 
             ProgressText.text = value + "%";
 
-            float progressWidthValue = ((float)(value * defaultWidth / maxValue));
+            float progressWidthValue = value * defaultWidth / maxValue;
             var pixelInset = ProgressBar.pixelInset;
             if (progressWidthValue != pixelInset.width)
                 ProgressBar.pixelInset = new Rect(pixelInset.x, pixelInset.y, progressWidthValue, pixelInset.height);

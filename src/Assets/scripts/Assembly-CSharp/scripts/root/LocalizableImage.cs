@@ -47,20 +47,18 @@ public class LocalizableImage : MonoBehaviour
 
     private void UpdateTexture()
     {
-        var localizedTextures = Textures;
-
         switch (currentLocale)
         {
             case Locale.Ru:
-                defaultTexture = localizedTextures.Ru;
-                hoverTexture = localizedTextures.RuHover;
-                offset = localizedTextures.RuOffset + localizedTextures.CommonOffset;
+                defaultTexture = Textures.Ru;
+                hoverTexture = Textures.RuHover;
+                offset = Textures.RuOffset + Textures.CommonOffset;
                 break;
             case Locale.En:
             default:
-                defaultTexture = localizedTextures.En;
-                hoverTexture = localizedTextures.EnHover;
-                offset = localizedTextures.EnOffset + localizedTextures.CommonOffset;
+                defaultTexture = Textures.En;
+                hoverTexture = Textures.EnHover;
+                offset = Textures.EnOffset + Textures.CommonOffset;
                 break;
         }
 

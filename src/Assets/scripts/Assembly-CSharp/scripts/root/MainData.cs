@@ -211,13 +211,10 @@ public class MainData : MonoBehaviour
         {
             if (!string.IsNullOrEmpty(assemblyName) && !string.IsNullOrEmpty(typeName))
             {
-                Type typeToDeserialize = null;
-
                 assemblyName = System.Reflection.Assembly.GetExecutingAssembly().FullName;
 
                 // The following line of code returns the type.
-                typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
-                return typeToDeserialize;
+                return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
             }
             return null;
         }

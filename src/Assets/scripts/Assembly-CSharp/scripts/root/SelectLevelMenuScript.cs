@@ -20,7 +20,6 @@ public class SelectLevelMenuScript : MonoBehaviour
 	// Use this for initialization
 	public void Start () 
 	{
-		int i=1;
 		LevelsCount = MainData.LevelsCount;
 	}
 	
@@ -39,7 +38,7 @@ public class SelectLevelMenuScript : MonoBehaviour
 		Rect padd = LevelBtnAfterPadding;
 		Rect tpos = LockedTextureOffsetAndSise;
 		
-		ushort lastUnclocked = Application.isEditor && !Application.isPlaying ? (ushort)5: MainData.Instance.SaveFile.LastUnlockedLevel;
+		ushort lastUnclocked = Application.isEditor && !Application.isPlaying ? MainData.LevelsCount: MainData.Instance.SaveFile.LastUnlockedLevel;
 		for(int i=1;i<=LevelsCount;i++){
 			if(GUI.Button(new Rect(curX,curY,siz.width,siz.height),i.ToString(), ButtonLevelStyle)){
 				if(i <= lastUnclocked)
