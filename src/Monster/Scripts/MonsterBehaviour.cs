@@ -188,11 +188,11 @@ public class MonsterBehaviour : MonoBehaviour
 			if(otherRigidbody) return otherRigidbody.velocity.magnitude; //not weapon
 			return 0;
 		});
-		float hitMangnitude = otherVelocity / 1.5f;
-		if(hitMangnitude > 2)
+		float hitMagnitude = otherVelocity / 1.5f;
+		if(hitMagnitude > 2)
 			Instantiate(BloodSplash,transform.position,Random.rotation);
-		if(hitMangnitude > 4){
-			float hpDelta = hitMangnitude/5;
+		if(hitMagnitude > 4){
+			float hpDelta = hitMagnitude/5;
 			float splashsCount = hpDelta > 5 ? 5 : hpDelta;
 			for(int i = 0;i<splashsCount;i++)
 				Instantiate(BloodSplash,transform.position,Random.rotation);

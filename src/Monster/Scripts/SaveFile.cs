@@ -14,9 +14,9 @@ public class SaveFile : ISerializable {
 		LastUnlockedLevel = 1;
 	}
 	
-	public SaveFile(string userName, string userKey, uint userId,ushort lastUnlockedLevel, Locale locale)
+	public SaveFile(string userEmail, string userKey, uint userId,ushort lastUnlockedLevel, Locale locale)
 	{
-		UserEmail = userName;
+		UserEmail = userEmail;
 		UserKey = userKey;
 		UserId = userId;
 		LastUnlockedLevel = lastUnlockedLevel;

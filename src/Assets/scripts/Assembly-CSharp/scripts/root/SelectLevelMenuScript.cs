@@ -38,15 +38,15 @@ public class SelectLevelMenuScript : MonoBehaviour
 		Rect padd = LevelBtnAfterPadding;
 		Rect tpos = LockedTextureOffsetAndSise;
 		
-		ushort lastUnclocked = Application.isEditor && !Application.isPlaying ? MainData.LevelsCount: MainData.Instance.SaveFile.LastUnlockedLevel;
+		ushort lastUnlocked = Application.isEditor && !Application.isPlaying ? MainData.LevelsCount: MainData.Instance.SaveFile.LastUnlockedLevel;
 		for(int i=1;i<=LevelsCount;i++){
 			if(GUI.Button(new Rect(curX,curY,siz.width,siz.height),i.ToString(), ButtonLevelStyle)){
-				if(i <= lastUnclocked)
+				if(i <= lastUnlocked)
 					LoaderScript.Load("Level"+i);
 				else
 					Debug.Log("Level "+i+" is closed");
 			}
-			if(i>lastUnclocked)
+			if(i>lastUnlocked)
 				GUI.DrawTexture(new Rect(tpos.x+curX,tpos.y+curY,tpos.width,tpos.height),LockedTexture);
 			if((curX+=padd.width+siz.width) + siz.width>levelsBoxWidth){
 				curX = 0;
